@@ -1,0 +1,8 @@
+namespace Orbiter.Multiplayer
+{
+    public enum HostDisconnectedReason
+    {
+        Closed,
+        Error
+    }
+}
