@@ -3,8 +3,8 @@ namespace Orbiter.Multiplayer
     /// <summary>
     /// An SNTP server and what the client knows of it. Misses counts the queries that got no
     /// answer since the last one that did. Past MissesMaximum misses the server is suspended for
-    /// Delay cycles (Suspensions counts them down); past MissesAlarm times Delay misses it is never
-    /// asked again.
+    /// Delay turns (Suspensions counts the hits that remain); past MissesAlarm times Delay misses
+    /// it is never asked again.
     /// </summary>
     public class NTPServerInfo
     {

@@ -32,7 +32,7 @@ namespace Orbiter.Multiplayer
             {
                 foreach ( OMPClientConfigurationNTPServer server in ntp.Items )
                 {
-                    NTP.AddServer( new NTPServerInfo( server.Address ) { Delay = server.Delay, Misses = server.Misses, MissesAlarm = server.Alarm } );
+                    NTP.AddServer( new NTPServerInfo( server.Address ) { Delay = server.Delay, MissesMaximum = server.Misses, MissesAlarm = server.Alarm } );
                 }
             }
             web = new Web( this );
