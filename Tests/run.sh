@@ -23,7 +23,7 @@ sleep 1
 
 export MONO_IOMAP=all
 status=0
-xvfb-run -a mono "$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
+xvfb-run -a mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
   Tests/bin/Debug/net48/Tests.dll -noshadow -xml "$run/results.xml" "$@" || status=$?
 if [ -f "$run/results.xml" ]; then
   total=$(grep -o 'total="[0-9]*"' "$run/results.xml" | head -1 | tr -dc 0-9)
