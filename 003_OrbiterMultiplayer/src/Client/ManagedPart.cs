@@ -90,7 +90,7 @@ namespace Orbiter.Multiplayer.Client {
 				foreach ( OMPClientConfigurationNTPServer server in configuration.NTP.Items )
 					ntpClient.AddServer(new NTPServerInfo(server.Address) {
 						Delay = server.Delay,
-						Misses = server.Misses,
+						MissesMaximum = server.Misses,
 						MissesAlarm = server.Alarm
 					});
 
