@@ -63,6 +63,7 @@ namespace Orbiter.Multiplayer.Client {
 			}
 			TextRenderer.DrawText(e.Graphics, text, Font, new Rectangle(3 * size, 0, Width - 3 * size, size), ForeColor,
 				TextFormatFlags.VerticalCenter | TextFormatFlags.SingleLine);
+			base.OnPaint(e);
 		}
 	}
 }
