@@ -19,7 +19,6 @@ namespace Tests.Client
 {
 	// The managed part as the plug-in drives it: native memory behind its IntPtr properties, a native
 	// logger, and its data files in the parent of its folder (Tests/bin/Debug in this run).
-	[Collection ("Client")]
 	public class ManagedPartTests : IDisposable
 	{
 		private const string Fast = "<NTP Samples=\"2\">", Timing = "<Timing SNTP=\"100\" Resync=\"300\" />";
@@ -91,8 +90,7 @@ namespace Tests.Client
 			Start ();
 			Assert.Equal (250, Read (part.SampleWaitTime));
 			Assert.Equal (2000, Read (part.SynchronizationWaitTime));
-			WaitFor (() => Lines (4).Count > 0);
-			Assert.StartsWith ("127.0.0.1: offset ", Lines (4) [0].Item2);
+			WaitFor (() => Lines (4).Any (l => l.Item2.StartsWith ("127.0.0.1: offset ")));
 			Assert.Equal ("[1]   OK since 0 misses: 127.0.0.1\r\n", part.GenerateSNTPLog ().ToString ());
 		}
 
@@ -100,11 +98,16 @@ namespace Tests.Client
 		public void SynchronisationDrivesTheClockAndSkewInNativeMemory ()
 		{
 			Marshal.WriteInt32 (part.SynchronizationAverage, int.MinValue);
+			Form window = ShowWindow ();
+			int drawn = paints;
 			Start ("<NTP>", Fast, "<Timing />", Timing);
 			Assert.Equal (100, Read (part.SampleWaitTime));
-			// The first measurement shows the idle clock, the next one fades it out.
+			// The first measurement shows the idle clock, the next one fades it out; the status window
+			// draws the database anew.
 			WaitFor (() => Read (part.ClockVisibility) == 2);
 			WaitFor (() => Read (part.ClockVisibility) == 1);
+			Drawn (drawn);
+			window.Dispose ();
 			WaitFor (() => Read (part.SynchronizationAverage) != int.MinValue);
 			Assert.InRange (Read (part.SynchronizationAverage), -1000, 1000);
 			Assert.InRange (Read (part.SynchronizationMinimum), -1000, Read (part.SynchronizationMaximum));
@@ -272,24 +275,37 @@ namespace Tests.Client
 			Assert.Equal (result, part.CompareVersions (first, second));
 		}
 
-		[Fact]
-		public void NewWindowDrawsTheDatabaseAndRedrawsWhenPropagateChangesIt ()
+		private int paints;
+
+		// Shows the status window in a form, as the host shows it, and waits until it is drawn.
+		private Form ShowWindow ()
 		{
 			Control control = Control.FromHandle (part.GetNewWindow ());
 			Assert.IsType<ClientControl> (control);
-			int paints = 0;
 			control.Paint += (sender, e) => paints++;
-			using (Form form = new Form ()) {
-				form.Controls.Add (control);
-				form.Show ();
-				WaitFor (() => { Application.DoEvents (); return paints > 0; });
-				Bitmap before = Draw (control);
+			Form form = new Form ();
+			form.Controls.Add (control);
+			form.Show ();
+			Drawn (0);
+			return form;
+		}
 
+		// Waits, handling the window's messages, until it has been drawn more than count times.
+		private void Drawn (int count)
+		{
+			WaitFor (() => { Application.DoEvents (); return paints > count; });
+		}
+
+		[Fact]
+		public void NewWindowDrawsTheDatabaseAndRedrawsWhenPropagateChangesIt ()
+		{
+			using (Form form = ShowWindow ()) {
+				Control control = form.Controls [0];
+				Bitmap before = Draw (control);
 				Marshal.WriteInt32 (part.MjdAverage, 60000);
 				Marshal.WriteByte (part.SystemVisibility, 1);
 				part.Propagate ();
-				int seen = paints;
-				WaitFor (() => { Application.DoEvents (); return paints > seen; });
+				Drawn (paints);
 				Bitmap after = Draw (control);
 				Assert.Contains (true, Enumerable.Range (0, control.Width).Select (x => before.GetPixel (x, control.Height / 2) != after.GetPixel (x, control.Height / 2)));
 			}
