@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Text;
 using System.Runtime.InteropServices;
 using System.Reflection;
@@ -11,7 +12,62 @@ namespace Orbiter.Multiplayer.Client
     /// </summary>
     public class Launcher
     {
+        #region Constructor
+
+        /*****
+         *
+         * Constructor: loads the managed part from its folder under the plug-in folder, binds
+         * every MethodInfo and PropertyInfo field to the managed member of the same name and
+         * hands the native status values and the native logger function to the managed part.
+         *
+         *****/
+        public Launcher(IntPtr pSynchronizationAverage, IntPtr pSynchronizationMaximum, IntPtr pSynchronizationMinimum,
+            IntPtr pClockVisibility, IntPtr pClockPulseVisibility, IntPtr pSampleWaitTime, IntPtr pSynchronizationWaitTime,
+            IntPtr pLogger, IntPtr pMjdAverage, IntPtr pMjdMaximum, IntPtr pMjdMinimum, IntPtr pSystemVisibility, IntPtr pPulse)
+        {
+            string pluginPath = Path.GetDirectoryName(typeof(Launcher).Assembly.Location);
+            Assembly assembly = Assembly.LoadFrom(Path.Combine(Path.Combine(pluginPath, ManagedFolder), ManagedAssembly));
+
+            managed = assembly.CreateInstance(ManagedType);
+            Type type = managed.GetType();
+
+            // The field names are the managed member names with a lower-case start.
+            foreach (FieldInfo field in typeof(Launcher).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+            {
+                if (field.FieldType == typeof(MethodInfo))
+                    field.SetValue(this, type.GetMethod(field.Name, MemberFlags));
+                else if (field.FieldType == typeof(PropertyInfo))
+                    field.SetValue(this, type.GetProperty(field.Name, MemberFlags));
+            }
+
+            synchronizationAverage.SetValue(managed, pSynchronizationAverage, null);
+            synchronizationMaximum.SetValue(managed, pSynchronizationMaximum, null);
+            synchronizationMinimum.SetValue(managed, pSynchronizationMinimum, null);
+            clockVisibility.SetValue(managed, pClockVisibility, null);
+            clockPulseVisibility.SetValue(managed, pClockPulseVisibility, null);
+            sampleWaitTime.SetValue(managed, pSampleWaitTime, null);
+            synchronizationWaitTime.SetValue(managed, pSynchronizationWaitTime, null);
+            logger.SetValue(managed, pLogger, null);
+            mjdAverage.SetValue(managed, pMjdAverage, null);
+            mjdMaximum.SetValue(managed, pMjdMaximum, null);
+            mjdMinimum.SetValue(managed, pMjdMinimum, null);
+            systemVisibility.SetValue(managed, pSystemVisibility, null);
+            pulse.SetValue(managed, pPulse, null);
+        }
+
+        #endregion
+
         #region Methods
+
+        /*****
+         *
+         * Start function
+         *
+         *****/
+        public void Start ()
+        {
+            start.Invoke (managed, null);
+        }
 
         /*****
          *
@@ -63,6 +119,36 @@ namespace Orbiter.Multiplayer.Client
 
         /*****
          *
+         * Up function: the previous command of the history
+         *
+         *****/
+        public string Up ()
+        {
+            return (string)up.Invoke (managed, null);
+        }
+
+        /*****
+         *
+         * Down function: the next command of the history
+         *
+         *****/
+        public string Down ()
+        {
+            return (string)down.Invoke (managed, null);
+        }
+
+        /*****
+         *
+         * Generate SNTP log: one line per SNTP server
+         *
+         *****/
+        public string GenerateSNTPLog()
+        {
+            return ((StringBuilder)generateSNTPLog.Invoke(managed, null)).ToString();
+        }
+
+        /*****
+         *
          * Check SNTP server
          *
          *****/
@@ -88,6 +174,16 @@ namespace Orbiter.Multiplayer.Client
         {
             // The unboxing cast requires the managed method to return an IntPtr.
             return (IntPtr)getNewWindow.Invoke (managed, null);
+        }
+
+        /*****
+         *
+         * Save configuration
+         *
+         *****/
+        public void SaveConfig()
+        {
+            saveConfig.Invoke(managed, null);
         }
 
         /*****
@@ -171,9 +267,135 @@ namespace Orbiter.Multiplayer.Client
             }
         }
 
+        /************
+         *
+         * Connection settings (virtual properties)
+         *
+         ************/
+        public virtual string Name
+        {
+            get
+            {
+                return ((string)name.GetValue(managed, null));
+            }
+            set
+            {
+                name.SetValue(managed, value, null);
+            }
+        }
+
+        public virtual string Password
+        {
+            get
+            {
+                return ((string)password.GetValue(managed, null));
+            }
+            set
+            {
+                password.SetValue(managed, value, null);
+            }
+        }
+
+        public virtual string IP
+        {
+            get
+            {
+                return ((string)ip.GetValue(managed, null));
+            }
+            set
+            {
+                ip.SetValue(managed, value, null);
+            }
+        }
+
+        public virtual int TCP
+        {
+            get
+            {
+                return ((int)tcp.GetValue(managed, null));
+            }
+            set
+            {
+                tcp.SetValue(managed, value, null);
+            }
+        }
+
+        public virtual int UDP
+        {
+            get
+            {
+                return ((int)udp.GetValue(managed, null));
+            }
+            set
+            {
+                udp.SetValue(managed, value, null);
+            }
+        }
+
+        public virtual int Method
+        {
+            get
+            {
+                return ((int)method.GetValue(managed, null));
+            }
+            set
+            {
+                method.SetValue(managed, value, null);
+            }
+        }
+
+        public virtual string Scenario
+        {
+            get
+            {
+                return ((string)scenario.GetValue(managed, null));
+            }
+        }
+
+        public virtual bool Container
+        {
+            get
+            {
+                return ((bool)container.GetValue(managed, null));
+            }
+            set
+            {
+                container.SetValue(managed, value, null);
+            }
+        }
+
+        public virtual bool QuickLaunch
+        {
+            get
+            {
+                return ((bool)quickLaunch.GetValue(managed, null));
+            }
+            set
+            {
+                quickLaunch.SetValue(managed, value, null);
+            }
+        }
+
+        public virtual bool QuickLeave
+        {
+            get
+            {
+                return ((bool)quickLeave.GetValue(managed, null));
+            }
+            set
+            {
+                quickLeave.SetValue(managed, value, null);
+            }
+        }
+
         #endregion
 
         #region Variables
+
+        private const string ManagedFolder = "OMP";
+        private const string ManagedAssembly = "OrbiterMultiplayer.Client.dll";
+        private const string ManagedType = "Orbiter.Multiplayer.Client.ManagedPart";
+        private const BindingFlags MemberFlags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.IgnoreCase;
 
         private object managed;
         private MethodInfo start;
