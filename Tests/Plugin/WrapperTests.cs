@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using Xunit;
 
@@ -17,17 +16,26 @@ namespace Tests.Plugin
 		private static extern IntPtr dlsym (IntPtr handle, string name);
 
 		/// <summary>
-		/// The plug-in runs in a domain of its own, so it loads OMPClient.dll and the managed part
-		/// from the plug-in folder whatever this domain has loaded.
+		/// The plug-in runs in a domain of its own based on a copy of the plug-in folder, as a
+		/// simulator loads it, so the managed part comes from its subfolder.
 		/// </summary>
 		[Fact]
 		public void StartsAddsComparesStopsAndFreesThroughTheWrapper ()
 		{
-			AppDomain domain = AppDomain.CreateDomain ("plug-in", null, AppDomain.CurrentDomain.SetupInformation);
+			// A copy of the plug-in folder, since WrapperSaveConfig rewrites its OMPClient.xml.
+			string plugin = Path.Combine (Path.GetTempPath (), Path.GetRandomFileName ());
+			foreach (string file in Directory.GetFiles (PluginFolder, "*", SearchOption.AllDirectories)) {
+				string copy = plugin + file.Substring (PluginFolder.Length);
+				Directory.CreateDirectory (Path.GetDirectoryName (copy));
+				File.Copy (file, copy);
+			}
+			foreach (string file in new[] { "Tests.dll", "xunit.assert.dll" })
+				File.Copy (Path.Combine (AppDomain.CurrentDomain.BaseDirectory, file), Path.Combine (plugin, file));
+			AppDomain domain = AppDomain.CreateDomain ("plug-in", null, new AppDomainSetup { ApplicationBase = plugin });
 			try
 			{
-				domain.SetData ("plugin", PluginFolder);
 				domain.DoCallBack (RunPlugin);
+				Assert.Equal (Path.Combine (plugin, "OMP", "OrbiterMultiplayer.Client.dll"), domain.GetData ("managed"));
 				Assert.True ((int)domain.GetData ("handle") != 0);
 				Assert.True ((int)domain.GetData ("sampleWait") > 0);
 				Assert.True ((int)domain.GetData ("cycleWait") > 0);
@@ -36,28 +44,24 @@ namespace Tests.Plugin
 				Assert.Equal (-1, domain.GetData ("newer"));
 				Assert.Equal (0, domain.GetData ("freed"));
 				Assert.Equal (typeof (InvalidOperationException).Name, domain.GetData ("after free"));
+				Assert.InRange ((double)domain.GetData ("now"), (DateTime.UtcNow - new DateTime (1858, 11, 17)).TotalDays - 0.01, (DateTime.UtcNow - new DateTime (1858, 11, 17)).TotalDays);
+				Assert.InRange ((double)domain.GetData ("now") - (double)domain.GetData ("local"), -1e-5, 1e-5);
+				Assert.True ((bool)domain.GetData ("check"));
+				Assert.Contains ("Offset=\"", File.ReadAllText (Path.Combine (plugin, "OMPClient.xml")));
 			}
 			finally
 			{
 				AppDomain.Unload (domain);
+				Directory.Delete (plugin, true);
 			}
 		}
 
-		private static void RunPlugin ()
-		{
-			string plugin = (string)AppDomain.CurrentDomain.GetData ("plugin");
-			AppDomain.CurrentDomain.AssemblyResolve += (sender, e) =>
-				new AssemblyName (e.Name).Name == "OMPClient" ? Assembly.LoadFrom (Path.Combine (plugin, "OMPClient.dll")) : null;
-			Drive ();
-		}
-
-		[MethodImpl (MethodImplOptions.NoInlining)]
-		private static unsafe void Drive ()
+		private static unsafe void RunPlugin ()
 		{
 			AppDomain domain = AppDomain.CurrentDomain;
-			// 13 native status values: skew (3), clock, clock pulse, wait times (2), MJD (3), system, pulse.
-			int* s = (int*)Marshal.AllocHGlobal (13 * sizeof (int));
-			for (int i = 0; i < 13; i++)
+			// 12 native status values: skew (3), clock, clock pulse, wait times (2), MJD (3), system, pulse.
+			int* s = (int*)Marshal.AllocHGlobal (12 * sizeof (int));
+			for (int i = 0; i < 12; i++)
 				s[i] = 0;
 			Wrapper* w = (Wrapper*)Marshal.AllocHGlobal (sizeof (Wrapper));
 			// abs stands in for the native logger: a native function that takes the level and leaves the text.
@@ -66,6 +70,9 @@ namespace Tests.Plugin
 			domain.SetData ("handle", *(int*)w);
 
 			Module1.WrapperStart (w);
+			foreach (Assembly assembly in domain.GetAssemblies ())
+				if (assembly.GetName ().Name == "OrbiterMultiplayer.Client")
+					domain.SetData ("managed", assembly.Location);
 			domain.SetData ("sampleWait", s[5]);
 			domain.SetData ("cycleWait", s[6]);
 
@@ -75,8 +82,23 @@ namespace Tests.Plugin
 			// WrapperUp drops the answer; the next step up shows where it left the history.
 			domain.SetData ("up", ((Orbiter.Multiplayer.Client.Launcher)((GCHandle)new IntPtr (*(int*)w)).Target).Up ());
 
+			Module1.WrapperDown (w);
 			domain.SetData ("older", Module1.WrapperCompareVersions (w, Ansi ("1.0.0"), Ansi ("1.0.1")));
 			domain.SetData ("newer", Module1.WrapperCompareVersions (w, Ansi ("1.0.1"), Ansi ("1.0.0")));
+
+			// The remaining Wrapper functions, each once, as a frame of the simulator would call them.
+			Module1.WrapperUpdate (w);
+			Module1.WrapperPropagate (w);
+			Module1.PostStep (0, 0, 0);
+			domain.SetData ("now", Module1.WrapperNow (w, true));
+			domain.SetData ("local", Module1.WrapperNow (w, false));
+			Module1.WrapperLog (w, 102, Ansi ("line\n"));
+			// The other clock is a second ahead: the offset that WrapperSaveConfig writes.
+			Module1.WrapperPTPSample (w, 60000, 60000 + 1 / 86400.0, 60000 + 1 / 86400.0, 60000);
+			Module1.WrapperGenerateSNTPLog (w);
+			domain.SetData ("check", Module1.WrapperCheckSNTPServer (w));
+			Module1.WrapperAnalyse (w);
+			Module1.WrapperSaveConfig (w);
 
 			Module1.WrapperStop (w);
 			Module1.FreeGcRoot ((cy*)w);
