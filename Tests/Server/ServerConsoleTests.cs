@@ -10,7 +10,8 @@ using Xunit;
 namespace Tests.Server
 {
 	/// <summary>
-	/// Runs ServerConsole.exe under Mono with its input redirected, as a terminal-less start would.
+	/// Runs ServerConsole.exe under Mono with its input redirected, as a terminal-less start would,
+	/// or in a terminal of its own made by script, so Console.ReadKey reads the keys fed to its input.
 	/// </summary>
 	public class ServerConsoleTests : IDisposable
 	{
@@ -28,9 +29,10 @@ namespace Tests.Server
 			Directory.Delete (dir, true);
 		}
 
-		Process Launch (string args)
+		Process Launch (string args, bool terminal = false)
 		{
-			ProcessStartInfo info = new ProcessStartInfo ("mono", "\"" + Path.Combine (bin, "ServerConsole.exe") + "\" " + args) {
+			string command = "\"" + Path.Combine (bin, "ServerConsole.exe") + "\" " + args;
+			ProcessStartInfo info = new ProcessStartInfo (terminal ? "script" : "mono", terminal ? "-qfec 'mono " + command + "' /dev/null" : command) {
 				UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true
 			};
 			Process process = Process.Start (info);
@@ -106,6 +108,32 @@ namespace Tests.Server
 				console.Kill ();
 				console.WaitForExit ();
 				taken.Stop ();
+			}
+		}
+
+		[Fact]
+		public void KeysLockTheServerAndQuitOnlyWithTheAdminPassword ()
+		{
+			string server = Path.Combine (dir, "server.xml");
+			File.WriteAllText (server, "<OMPServerConfiguration xmlns=\"http://Orbiter.Multiplayer.Server\"><Network /><Password Admin=\"secret\" /></OMPServerConfiguration>");
+
+			Process console = Launch ("\"" + ConsoleConfiguration (server, Path.Combine (dir, "none.log4net")) + "\"", true);
+			try {
+				console.StandardInput.Write ("k");
+				console.StandardInput.Flush ();
+				Stopwatch watch = Stopwatch.StartNew ();
+				while (!Output.Contains ("Server locked.") && watch.Elapsed.TotalSeconds < 60)
+					Thread.Sleep (100);
+				console.StandardInput.Write ("qwrong\nqsecret\n");
+				console.StandardInput.Flush ();
+				Assert.True (console.WaitForExit (60000));
+				console.WaitForExit ();
+				Assert.Contains ("Server locked.", Output);
+				// the wrong password leaves the program running, so q asks a second time
+				Assert.Equal (3, Output.Split (new[] { "Enter admin password: " }, StringSplitOptions.None).Length);
+			} finally {
+				if (!console.HasExited)
+					console.Kill ();
 			}
 		}
 	}

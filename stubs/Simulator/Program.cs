@@ -1,5 +1,6 @@
 // The simulator stand-in: plays the simulator and the plug-in's native half. It allocates the
-// native status values, gives a logger that prints level and text, constructs the plug-in's
+// native status values, gives a logger that prints level and text (a delegate of the managed
+// part's own logger type, passed as a function pointer), constructs the plug-in's
 // Wrapper from the plug-in folder (the argument) and calls WrapperStart; then one Wrapper function
 // per line of standard input, with WrapperUpdate, WrapperPropagate and PostStep after each line as
 // a frame of the simulator calls them; at the end of input WrapperStop, and the Wrapper is freed.
@@ -37,33 +38,23 @@ internal static unsafe class Program
 		}
 	}
 
-	private delegate void Logger(int level, IntPtr text);
-
-	private static readonly Logger logger = (level, text) => Console.WriteLine("log {0}: {1}", level, Marshal.PtrToStringAnsi(text));
-
-	[DllImport("libc")]
-	private static extern IntPtr mmap(IntPtr address, UIntPtr length, int protection, int flags, int fd, IntPtr offset);
-
 	/// <summary>
-	/// A native function that jumps to target (x86-64: mov rax, target; jmp rax). Mono would hand
-	/// the delegate's own function pointer back to the managed part as that delegate, of the
-	/// stand-in's type; the native half gives a native function.
+	/// The logger handed to the plug-in, kept alive while it runs. Mono hands the delegate behind a
+	/// function pointer back as that delegate, so it is of the managed part's own LoggerDelegate type.
 	/// </summary>
-	private static void* NativeJump(IntPtr target) {
-		// read, write and execute; private and anonymous
-		byte* code = (byte*)mmap(IntPtr.Zero, (UIntPtr)4096, 7, 0x22, -1, IntPtr.Zero);
-		code[0] = 0x48;
-		code[1] = 0xB8;
-		*(long*)(code + 2) = (long)target;
-		code[10] = 0xFF;
-		code[11] = 0xE0;
-		return code;
+	private static Delegate logger;
+
+	private static void Log(int level, IntPtr text) {
+		Console.WriteLine("log {0}: {1}", level, Marshal.PtrToStringAnsi(text));
 	}
 
 	private static void Main(string[] args) {
 		string plugin = Path.GetFullPath(args.Length > 0 ? args[0] : ".");
 		AppDomain.CurrentDomain.AssemblyResolve += (sender, e) =>
 			new AssemblyName(e.Name).Name == "OMPClient" ? Assembly.LoadFrom(Path.Combine(plugin, "OMPClient.dll")) : null;
+		// the managed part from the path the Launcher loads it from, so the type is the same one
+		Type part = Assembly.LoadFrom(Path.Combine(plugin, "OMP", "OrbiterMultiplayer.Client.dll")).GetType("Orbiter.Multiplayer.Client.ManagedPart");
+		logger = Delegate.CreateDelegate(part.GetNestedType("LoggerDelegate", BindingFlags.NonPublic), typeof(Program).GetMethod("Log", BindingFlags.Static | BindingFlags.NonPublic));
 		Run();
 	}
 
@@ -74,7 +65,7 @@ internal static unsafe class Program
 		Wrapper* w = (Wrapper*)Marshal.AllocHGlobal(sizeof(Wrapper));
 		Module1.ConstructWrapper(w, &s->SynchronizationAverage, &s->SynchronizationMaximum, &s->SynchronizationMinimum,
 			&s->ClockVisibility, &s->ClockPulseVisibility, &s->SampleWaitTime, &s->SynchronizationWaitTime,
-			NativeJump(Marshal.GetFunctionPointerForDelegate(logger)), &s->MjdAverage, &s->MjdMaximum, &s->MjdMinimum,
+			(void*)Marshal.GetFunctionPointerForDelegate(logger), &s->MjdAverage, &s->MjdMaximum, &s->MjdMinimum,
 			&s->SystemVisibility, &s->Pulse);
 		Module1.WrapperStart(w);
 		DateTime start = DateTime.UtcNow, last = start;
