@@ -36,20 +36,23 @@ namespace Orbiter
                     // path.
                     default:
                         {
-                            if (!File.Exists(sArg))
+                            // A relative path is resolved against the application directory, not
+                            // the current working directory.
+                            String sConfPath = Path.IsPathRooted(sArg) ? sArg : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, sArg);
+
+                            if (!File.Exists(sConfPath))
                             {
                                 Console.Error.WriteLine("Can't access server console configuration file '" + sArg + "' !");
                                 return;
                             }
 
-                            // A relative path is resolved against the application directory, not
-                            // the current working directory.
-                            String sConfPath = Path.IsPathRooted(sArg) ? sArg : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, sArg);
-
                             try
                             {
                                 System.Xml.Serialization.XmlSerializer oSerializer = new System.Xml.Serialization.XmlSerializer(typeof(ServerConsoleConfiguration));
-                                ConsoleConfiguration = oSerializer.Deserialize(File.OpenRead(sConfPath)) as ServerConsoleConfiguration;
+                                using (FileStream oStream = File.OpenRead(sConfPath))
+                                {
+                                    ConsoleConfiguration = oSerializer.Deserialize(oStream) as ServerConsoleConfiguration;
+                                }
                             }
                             catch (Exception oException)
                             {

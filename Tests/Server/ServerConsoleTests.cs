@@ -33,7 +33,7 @@ namespace Tests.Server
 		{
 			string command = "\"" + Path.Combine (bin, "ServerConsole.exe") + "\" " + args;
 			ProcessStartInfo info = new ProcessStartInfo (terminal ? "script" : "mono", terminal ? "-qfec 'mono " + command + "' /dev/null" : command) {
-				UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true
+				WorkingDirectory = dir, UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true
 			};
 			Process process = Process.Start (info);
 			DataReceivedEventHandler collect = (sender, e) => { lock (output) output.Append (e.Data).Append ('\n'); };
@@ -85,6 +85,23 @@ namespace Tests.Server
 			Assert.True (console.WaitForExit (60000));
 			console.WaitForExit ();
 			Assert.Contains (string.Format (message, path, missing), Output);
+		}
+
+		[Fact]
+		public void StartReadsARelativeConfigurationPathFromTheApplicationDirectory ()
+		{
+			// The console runs in the temporary folder, which is not its application directory.
+			string missing = Path.Combine (dir, "missing.xml");
+			string name = Path.GetFileName (dir) + ".xml";
+			File.Move (ConsoleConfiguration (missing, missing), Path.Combine (bin, name));
+			try {
+				Process console = Launch (name);
+				Assert.True (console.WaitForExit (60000));
+				console.WaitForExit ();
+				Assert.Contains ("Can't access server configuration file '" + missing + "' !", Output);
+			} finally {
+				File.Delete (Path.Combine (bin, name));
+			}
 		}
 
 		[Fact]
