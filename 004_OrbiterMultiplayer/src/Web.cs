@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
@@ -159,9 +160,15 @@ namespace Orbiter.Multiplayer
 
                         // The bytes are UTF-8 to match the charset declared in the meta tag above.
                         byte[] buffer = Encoding.UTF8.GetBytes( reply.ToString() );
-                        stream.Write( buffer, 0, buffer.Length );
-                        stream.Close();
-                        context.Response.Close();
+                        try
+                        {
+                            stream.Write( buffer, 0, buffer.Length );
+                        }
+                        finally
+                        {
+                            stream.Close();
+                            context.Response.Close();
+                        }
                     }
                     catch ( Exception e )
                     {
@@ -216,7 +223,7 @@ namespace Orbiter.Multiplayer
 #pragma warning restore 612,618
                             {
                                 // User names arrive URL-escaped from the links built with
-                                // Uri.EscapeUriString, so they are unescaped before the lookup;
+                                // Uri.EscapeDataString, so they are unescaped before the lookup;
                                 // for example "a%20b" becomes "a b".
                                 string name = Uri.UnescapeDataString( token[ 1 ] );
 
@@ -336,7 +343,7 @@ namespace Orbiter.Multiplayer
                         sb.Append( "<a href=\"/users/" );
                         // The name is URL-escaped for the path first, then HTML-encoded for the
                         // attribute, in that order, so that GetContent can unescape it back.
-                        sb.Append( WebUtility.HtmlEncode( Uri.EscapeUriString( u.Name ) ) );
+                        sb.Append( WebUtility.HtmlEncode( Uri.EscapeDataString( u.Name ) ) );
                         sb.Append( "\">" );
                         sb.Append( WebUtility.HtmlEncode( u.Name ) );
                         sb.Append( "</a>" );
@@ -726,7 +733,7 @@ namespace Orbiter.Multiplayer
                         }
 
                         sb.Append( "<a href=\"/users/" );
-                        sb.Append( WebUtility.HtmlEncode( Uri.EscapeUriString( o.Name ) ) );
+                        sb.Append( WebUtility.HtmlEncode( Uri.EscapeDataString( o.Name ) ) );
                         sb.Append( "\">" );
                         sb.Append( WebUtility.HtmlEncode( o.Name ) );
                         sb.Append( "</a>" );
@@ -837,7 +844,7 @@ namespace Orbiter.Multiplayer
                         sb.Append( h.IP );
                         sb.Append( "</td><td>" );
                         sb.Append( "<a href=\"/users/" );
-                        sb.Append( WebUtility.HtmlEncode( Uri.EscapeUriString( u.Name ) ) );
+                        sb.Append( WebUtility.HtmlEncode( Uri.EscapeDataString( u.Name ) ) );
                         sb.Append( "\">" );
                         sb.Append( WebUtility.HtmlEncode( u.Name ) );
                         sb.Append( "</a>" );
@@ -893,7 +900,7 @@ namespace Orbiter.Multiplayer
                         sb.Append( o.ReceiverPort );
                         sb.Append( "</td><td>" );
                         sb.Append( "<a href=\"/users/" );
-                        sb.Append( WebUtility.HtmlEncode( Uri.EscapeUriString( o.Name ) ) );
+                        sb.Append( WebUtility.HtmlEncode( Uri.EscapeDataString( o.Name ) ) );
                         sb.Append( "\">" );
                         sb.Append( WebUtility.HtmlEncode( o.Name ) );
                         sb.Append( "</a>" );
@@ -950,8 +957,16 @@ namespace Orbiter.Multiplayer
             sb.Append( "</td></tr><tr><td align=\"right\">" );
             sb.Append( "<a href=\"connections\">Connections</a>:" );
             sb.Append( "</td><td>" );
-            // The counts are read without locks, so they are only a momentary snapshot.
-            sb.Append( server.Map.Hosts.Count + server.Map.UsersByName.Count );
+            // Each host counts once, and each user without a host, as the connections page lists
+            // them. The other counts are read without locks, so they are only a momentary snapshot.
+            int connections = server.Map.Hosts.Count;
+#pragma warning disable 612,618
+            lock ( server.Map.UsersByName )
+#pragma warning restore 612,618
+            {
+                connections += server.Map.UsersByName.Values.Count( u => u.Host == null );
+            }
+            sb.Append( connections );
             sb.Append( "</td></tr><tr><td align=\"right\">" );
             sb.Append( "<a href=\"users\">Users</a>:" );
             sb.Append( "</td><td>" );

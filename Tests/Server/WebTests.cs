@@ -76,7 +76,7 @@ namespace Tests.Server
 		}
 
 		[Theory]
-		[InlineData ("/", "<title>Test</title>", "UDP 2500-2503", "Connections</a>:</td><td>3", "Users</a>:</td><td>2", "Objects</a>:</td><td>3")]
+		[InlineData ("/", "<title>Test</title>", "UDP 2500-2503", "Connections</a>:</td><td>2", "Users</a>:</td><td>2", "Objects</a>:</td><td>3")]
 		[InlineData ("/topic", "<pre style=\"t\">Hello <b>pilots</b>\n</pre>")]
 		[InlineData ("/connections", "UDP +<BR>TCP</td><td>Transmit to 2600<BR>Source 127.0.0.1</td><td>Receive on 2500<BR>Target 127.0.0.1</td><td><a href=\"/users/Jane%20Doe\">Jane Doe</a><BR>jd",
 			"UDP</td><td>Transmit to pending STUN</td><td>Receive on 0</td><td><a href=\"/users/Idle\">Idle</a>")]
