@@ -100,7 +100,7 @@ namespace Orbiter.Multiplayer.Client {
 			// start STUN after SNTP to yield correct time in log
 			string[] stun;
 			int port;
-			// Any parse or lookup failure here is swallowed. The primary endpoint is assigned
+			// Any parse or lookup failure here is logged. The primary endpoint is assigned
 			// before STUN2 is parsed, so a bad STUN2 can leave the primary set and the alternate
 			// unset.
 			try {
@@ -117,7 +117,8 @@ namespace Orbiter.Multiplayer.Client {
 					Dns.GetHostAddresses(stun[0])[0],
 					port
 				);
-			} catch ( Exception ) {
+			} catch ( Exception e ) {
+				rootLog.Error("Unable to use the STUN servers '" + configuration.STUN + "' and '" + configuration.STUN2 + "'.", e);
 			}
 			stunClient.Progress += stunClient_Progress;
 		}
