@@ -10,7 +10,7 @@ namespace Tests.Plugin
 	{
 		// The built plug-in folder: OMPClient.dll, its data files and the managed part in OMP/.
 		private static readonly string PluginFolder = Path.GetFullPath (Path.Combine (
-			Path.GetDirectoryName (typeof (WrapperTests).Assembly.Location), "../../../../002_Client/bin/Debug/net48"));
+			Path.GetDirectoryName (typeof (WrapperTests).Assembly.Location), "../../../../OMPClient/bin/Debug/net48"));
 
 		[DllImport ("libc")]
 		private static extern IntPtr dlsym (IntPtr handle, string name);

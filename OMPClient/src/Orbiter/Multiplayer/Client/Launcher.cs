@@ -16,9 +16,8 @@ namespace Orbiter.Multiplayer.Client
 
         /*****
          *
-         * Constructor: loads the managed part from its folder under the plug-in folder, binds
-         * every MethodInfo and PropertyInfo field to the managed member of the same name and
-         * hands the native status values and the native logger function to the managed part.
+         * Constructor: loads the managed part, binds the fields to its members and hands it
+         * the native status values and the native logger function
          *
          *****/
         public Launcher(IntPtr pSynchronizationAverage, IntPtr pSynchronizationMaximum, IntPtr pSynchronizationMinimum,
@@ -274,118 +273,61 @@ namespace Orbiter.Multiplayer.Client
          ************/
         public virtual string Name
         {
-            get
-            {
-                return ((string)name.GetValue(managed, null));
-            }
-            set
-            {
-                name.SetValue(managed, value, null);
-            }
+            get { return ((string)name.GetValue(managed, null)); }
+            set { name.SetValue(managed, value, null); }
         }
 
         public virtual string Password
         {
-            get
-            {
-                return ((string)password.GetValue(managed, null));
-            }
-            set
-            {
-                password.SetValue(managed, value, null);
-            }
+            get { return ((string)password.GetValue(managed, null)); }
+            set { password.SetValue(managed, value, null); }
         }
 
         public virtual string IP
         {
-            get
-            {
-                return ((string)ip.GetValue(managed, null));
-            }
-            set
-            {
-                ip.SetValue(managed, value, null);
-            }
+            get { return ((string)ip.GetValue(managed, null)); }
+            set { ip.SetValue(managed, value, null); }
         }
 
         public virtual int TCP
         {
-            get
-            {
-                return ((int)tcp.GetValue(managed, null));
-            }
-            set
-            {
-                tcp.SetValue(managed, value, null);
-            }
+            get { return ((int)tcp.GetValue(managed, null)); }
+            set { tcp.SetValue(managed, value, null); }
         }
 
         public virtual int UDP
         {
-            get
-            {
-                return ((int)udp.GetValue(managed, null));
-            }
-            set
-            {
-                udp.SetValue(managed, value, null);
-            }
+            get { return ((int)udp.GetValue(managed, null)); }
+            set { udp.SetValue(managed, value, null); }
         }
 
         public virtual int Method
         {
-            get
-            {
-                return ((int)method.GetValue(managed, null));
-            }
-            set
-            {
-                method.SetValue(managed, value, null);
-            }
+            get { return ((int)method.GetValue(managed, null)); }
+            set { method.SetValue(managed, value, null); }
         }
 
         public virtual string Scenario
         {
-            get
-            {
-                return ((string)scenario.GetValue(managed, null));
-            }
+            get { return ((string)scenario.GetValue(managed, null)); }
         }
 
         public virtual bool Container
         {
-            get
-            {
-                return ((bool)container.GetValue(managed, null));
-            }
-            set
-            {
-                container.SetValue(managed, value, null);
-            }
+            get { return ((bool)container.GetValue(managed, null)); }
+            set { container.SetValue(managed, value, null); }
         }
 
         public virtual bool QuickLaunch
         {
-            get
-            {
-                return ((bool)quickLaunch.GetValue(managed, null));
-            }
-            set
-            {
-                quickLaunch.SetValue(managed, value, null);
-            }
+            get { return ((bool)quickLaunch.GetValue(managed, null)); }
+            set { quickLaunch.SetValue(managed, value, null); }
         }
 
         public virtual bool QuickLeave
         {
-            get
-            {
-                return ((bool)quickLeave.GetValue(managed, null));
-            }
-            set
-            {
-                quickLeave.SetValue(managed, value, null);
-            }
+            get { return ((bool)quickLeave.GetValue(managed, null)); }
+            set { quickLeave.SetValue(managed, value, null); }
         }
 
         #endregion
