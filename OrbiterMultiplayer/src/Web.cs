@@ -400,19 +400,19 @@ namespace Orbiter.Multiplayer
                     sb.Append( acceleration.Length );
                     sb.Append( "</td></tr><tr><td align=\"right\">" );
 
-                    Vector3 rotational_velocity = new Vector3( s.RotationalVelocity.X, s.RotationalVelocity.Y, s.RotationalVelocity.Z );
+                    Vector3 rotationalVelocity = new Vector3( s.RotationalVelocity.X, s.RotationalVelocity.Y, s.RotationalVelocity.Z );
 
                     sb.Append( "Rotational Velocity [°/s]:" );
                     sb.Append( "</td><td>" );
                     // Divides by π/180 to turn radians into degrees; for example 0.0174533 rad/s
                     // gives 1 °/s.
-                    sb.Append( rotational_velocity.X / 0.017453292519943295 );
+                    sb.Append( rotationalVelocity.X / 0.017453292519943295 );
                     sb.Append( "</td><td>" );
-                    sb.Append( rotational_velocity.Y / 0.017453292519943295 );
+                    sb.Append( rotationalVelocity.Y / 0.017453292519943295 );
                     sb.Append( "</td><td>" );
-                    sb.Append( rotational_velocity.Z / 0.017453292519943295 );
+                    sb.Append( rotationalVelocity.Z / 0.017453292519943295 );
                     sb.Append( "</td><td>" );
-                    sb.Append( rotational_velocity.Length / 0.017453292519943295 );
+                    sb.Append( rotationalVelocity.Length / 0.017453292519943295 );
                     sb.Append( "</td></tr><tr><td align=\"right\">" );
 
                     Vector3 attitude = new Vector3( s.RotationalAttitude.X, s.RotationalAttitude.Y, s.RotationalAttitude.Z );
@@ -562,17 +562,17 @@ namespace Orbiter.Multiplayer
 
                         // The first row's opening tag is written with the header, so the separator
                         // is added only before the second and later rows.
-                        bool minus = false;
+                        bool rowWritten = false;
 
                         foreach ( Vessel v in vessels )
                         {
-                            if ( minus )
+                            if ( rowWritten )
                             {
                                 sb.Append( "</td></tr><tr><td align=\"right\">" );
                             }
                             else
                             {
-                                minus = true;
+                                rowWritten = true;
                             }
 
                             sb.Append( "<a href=\"/objects/" );
@@ -633,7 +633,7 @@ namespace Orbiter.Multiplayer
 
             // Same first-row rule as elsewhere: a row separator is written only after the first
             // entry.
-            bool minus = false;
+            bool rowWritten = false;
 
 
 #pragma warning disable 612,618
@@ -644,13 +644,13 @@ namespace Orbiter.Multiplayer
                 // cell.
                 foreach ( GlobalObject o in server.Map.GlobalsById.Values )
                 {
-                    if ( minus )
+                    if ( rowWritten )
                     {
                         sb.Append( "</td></tr><tr><td align=\"left\">" );
                     }
                     else
                     {
-                        minus = true;
+                        rowWritten = true;
                     }
 
                     sb.Append( "<a href=\"/objects/" );
@@ -707,7 +707,7 @@ namespace Orbiter.Multiplayer
             sb.Append( "Status" );
             sb.Append( "</th></tr></thead><tbody><tr><td align=\"left\">" );
 
-            bool minus = false;
+            bool rowWritten = false;
 
             Host host;
 
@@ -723,13 +723,13 @@ namespace Orbiter.Multiplayer
                 {
                     foreach ( User o in server.Map.UsersByName.Values )
                     {
-                        if ( minus )
+                        if ( rowWritten )
                         {
                             sb.Append( "</td></tr><tr><td align=\"left\">" );
                         }
                         else
                         {
-                            minus = true;
+                            rowWritten = true;
                         }
 
                         sb.Append( "<a href=\"/users/" );
@@ -803,7 +803,7 @@ namespace Orbiter.Multiplayer
             sb.Append( "Name" );
             sb.Append( "</th></tr></thead><tbody><tr><td align=\"left\">" );
 
-            bool minus = false;
+            bool rowWritten = false;
             User u;
 
 #pragma warning disable 612,618
@@ -812,13 +812,13 @@ namespace Orbiter.Multiplayer
             {
                 foreach ( Host h in server.Map.Hosts )
                 {
-                    if ( minus )
+                    if ( rowWritten )
                     {
                         sb.Append( "</td></tr><tr><td align=\"left\">" );
                     }
                     else
                     {
-                        minus = true;
+                        rowWritten = true;
                     }
 
                     u = h.User;
@@ -876,13 +876,13 @@ namespace Orbiter.Multiplayer
                     // hostless users are added here to avoid listing them twice.
                     if ( o.Host == null )
                     {
-                        if ( minus )
+                        if ( rowWritten )
                         {
                             sb.Append( "</td></tr><tr><td align=\"left\">" );
                         }
                         else
                         {
-                            minus = true;
+                            rowWritten = true;
                         }
 
                         sb.Append( "UDP" );

@@ -20,7 +20,7 @@ namespace Orbiter.Multiplayer.Client {
 		private bool blocked = false;
 		private EventThrowAppender appender;
 		private LoggerDelegate logger = null;
-		private Control testControl;
+		private ClientControl statusControl;
 		private Database database;
 		private History<string> commandHistory;
 
@@ -36,9 +36,9 @@ namespace Orbiter.Multiplayer.Client {
 			// The command history keeps at most 100 entries.
 			commandHistory = new History<string>(100, "");
 			database = new Database();
-			testControl = new ClientControl();
-			( testControl as ClientControl ).SetDatabase(database);
-			( testControl as ClientControl ).Init(true);
+			statusControl = new ClientControl();
+			statusControl.SetDatabase(database);
+			statusControl.Init(true);
 		}
 
 		/// <summary>
@@ -185,7 +185,7 @@ namespace Orbiter.Multiplayer.Client {
 					// ClockVisibility holds 0 for hidden, 1 for fading and 2 for visible. Every
 					// write is mirrored into the database so both views agree.
 					if ( Marshal.ReadInt32(ClockVisibility) != 0 ) {
-						Marshal.WriteByte(ClockPulseVisibility, (byte) 1);
+						Marshal.WriteByte(ClockPulseVisibility, 1);
 						database.ClockPulseVisible = true;
 					}
 					blocked = false;
@@ -222,7 +222,7 @@ namespace Orbiter.Multiplayer.Client {
 						Marshal.WriteInt32(ClockVisibility, 2);
 						database.ClockVisibility = Orbiter.Multiplayer.Client.ClockVisibility.Visible;
 					}
-					Marshal.WriteByte(ClockPulseVisibility, (byte) 0);
+					Marshal.WriteByte(ClockPulseVisibility, 0);
 					database.ClockPulseVisible = false;
 					database.ThawStatusData();
 					break;
@@ -230,7 +230,7 @@ namespace Orbiter.Multiplayer.Client {
 					database.FreezeStatusData();
 					Marshal.WriteInt32(ClockVisibility, 0);
 					database.ClockVisibility = Orbiter.Multiplayer.Client.ClockVisibility.Hidden;
-					Marshal.WriteByte(ClockPulseVisibility, (byte) 0);
+					Marshal.WriteByte(ClockPulseVisibility, 0);
 					database.ClockPulseVisible = false;
 					database.ThawStatusData();
 					break;
@@ -286,8 +286,8 @@ namespace Orbiter.Multiplayer.Client {
 		public IntPtr GetNewWindow ( ) {
 			// The control is created on first request, and its native handle is given to the host
 			// window.
-			testControl.CreateControl();
-			return testControl.Handle;
+			statusControl.CreateControl();
+			return statusControl.Handle;
 		}
 
 		public StringBuilder GenerateSNTPLog ( ) {
