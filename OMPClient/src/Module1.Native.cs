@@ -720,8 +720,8 @@ internal partial class Module1
 	/// </summary>
 	[DebuggerStepThrough]
 	internal static unsafe void FreeGcRoot(cy* h) {
-		GCHandle gCHandle = (GCHandle)new IntPtr(*(int*)h);
-		gCHandle.Free();
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)h);
+		handle.Free();
 		*(int*)h = 0;
 	}
 
@@ -732,42 +732,15 @@ internal partial class Module1
 	/// </summary>
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool IsSafeToInitialize() {
-		int num;
 		if (__native_dllmain_reason == uint.MaxValue)
 		{
-			num = 0;
+			return true;
 		}
-		else
-		{
-			num = 1;
-		}
-		if ((byte)num == 0)
+		if (__native_vcclrit_reason != uint.MaxValue)
 		{
 			return true;
 		}
-		int num2;
-		if (__native_vcclrit_reason == uint.MaxValue)
-		{
-			num2 = 0;
-		}
-		else
-		{
-			num2 = 1;
-		}
-		if ((byte)num2 != 0)
-		{
-			return true;
-		}
-		int num3;
-		if (__native_dllmain_reason != 1 && __native_dllmain_reason != 0)
-		{
-			num3 = 1;
-		}
-		else
-		{
-			num3 = 0;
-		}
-		return (byte)num3 != 0;
+		return __native_dllmain_reason != 1 && __native_dllmain_reason != 0;
 	}
 
 	internal static unsafe int KeepAliveCallback(void* cookie) {
@@ -781,16 +754,7 @@ internal partial class Module1
 	/// </summary>
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool IsInitializationNeeded() {
-		int num;
-		if ((aaa() && !yg) || (aab() && !yi && (int)__native_startup_state == 0))
-		{
-			num = 1;
-		}
-		else
-		{
-			num = 0;
-		}
-		return (byte)num != 0;
+		return (aaa() && !yg) || (aab() && !yi && __native_startup_state == __enative_startup_state.__uninitialized);
 	}
 
 	/// <summary>
@@ -879,9 +843,9 @@ internal partial class Module1
 		{
 			// The zero test is taken before the exit callbacks run, so aau is called only by
 			// whoever released the last count, even if a callback throws or re-enters.
-			bool flag = Interlocked.Decrement(ref yj) == 0;
+			bool last = Interlocked.Decrement(ref yj) == 0;
 			_app_exit_callback();
-			if (flag)
+			if (last)
 			{
 				aau();
 			}
@@ -898,9 +862,9 @@ internal partial class Module1
 	internal static unsafe void Cleanup(LanguageSupport* h, Exception innerException) {
 		try
 		{
-			bool flag = Interlocked.Decrement(ref yj) == 0;
+			bool last = Interlocked.Decrement(ref yj) == 0;
 			RunAppExitCallback();
-			if (flag)
+			if (last)
 			{
 				aau();
 			}
@@ -924,7 +888,7 @@ internal partial class Module1
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
 	[DebuggerStepThrough]
 	internal static unsafe void Initialize(LanguageSupport* h) {
-		bool flag = false;
+		bool counted = false;
 		RuntimeHelpers.PrepareConstrainedRegions();
 		try
 		{
@@ -932,14 +896,14 @@ internal partial class Module1
 			RuntimeHelpers.PrepareConstrainedRegions();
 			// The increment sits in the finally of an empty try inside a constrained region
 			// because the runtime does not interrupt a finally with a thread abort. So the count
-			// change and flag = true happen together or not at all.
+			// change and counted = true happen together or not at all.
 			try
 			{
 			}
 			finally
 			{
 				Interlocked.Increment(ref yj);
-				flag = true;
+				counted = true;
 			}
 			aar(h);
 		}
@@ -948,7 +912,7 @@ internal partial class Module1
 			// Cleanup decrements the same counter, so it may only run when this attempt's
 			// increment happened. Otherwise a failure before the increment would pull the count
 			// one below the number of live initializations.
-			if (flag)
+			if (counted)
 			{
 				Cleanup(h, ex);
 			}
@@ -956,11 +920,11 @@ internal partial class Module1
 		}
 		catch
 		{
-			if (flag)
+			if (counted)
 			{
 				Cleanup(h, null);
 			}
-			adl(GetMessageText((ea*)h), (Exception)null);
+			adl(GetMessageText((ea*)h), null);
 		}
 	}
 
@@ -989,8 +953,8 @@ internal partial class Module1
 	/// </summary>
 	[DebuggerStepThrough]
 	internal static unsafe void FreeMessageHandle(ea* h) {
-		GCHandle gCHandle = (GCHandle)new IntPtr(*(int*)h);
-		gCHandle.Free();
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)h);
+		handle.Free();
 		*(int*)h = 0;
 	}
 
@@ -1000,8 +964,8 @@ internal partial class Module1
 	/// </summary>
 	[DebuggerStepThrough]
 	internal static unsafe ea* SetMessage(ea* h, string target) {
-		GCHandle gCHandle = (GCHandle)new IntPtr(*(int*)h);
-		gCHandle.Target = target;
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)h);
+		handle.Target = target;
 		return h;
 	}
 
@@ -1024,16 +988,7 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool IsLockCreated() {
-		int num;
-		if (abg() == null)
-		{
-			num = 0;
-		}
-		else
-		{
-			num = 1;
-		}
-		return (byte)num != 0;
+		return abg() != null;
 	}
 
 	/// <summary>
@@ -1110,21 +1065,20 @@ internal partial class Module1
 	/// </summary>
 	[DebuggerStepThrough]
 	internal static unsafe int _initatexit_m() {
-		bool flag = true;
-		int num = 0;
-		if (InitializeLock() == flag)
+		int result = 0;
+		if (InitializeLock())
 		{
 			// The exit list gets 128 bytes for 32 slots, which is 4 bytes per entry, one 32-bit
 			// function pointer each. Begin and end both start at the first slot, which marks an
 			// empty list. The stored pointers are encoded and must go through _decode_pointer
 			// before use.
-			IntPtr intPtr = Marshal.AllocHGlobal(128);
-			yt = (delegate*<void>*)_encode_pointer(intPtr.ToPointer());
+			IntPtr list = Marshal.AllocHGlobal(128);
+			yt = (delegate*<void>*)_encode_pointer(list.ToPointer());
 			yu = yt;
 			ys = 32u;
-			num = 1;
+			result = 1;
 		}
-		return num;
+		return result;
 	}
 
 	/// <summary>
@@ -1133,11 +1087,10 @@ internal partial class Module1
 	/// </summary>
 	[DebuggerStepThrough]
 	internal static unsafe int _initatexit_app_domain() {
-		bool flag = true;
-		if (InitializeLock() == flag)
+		if (InitializeLock())
 		{
-			IntPtr intPtr = Marshal.AllocHGlobal(128);
-			__onexitbegin_app_domain = (delegate*<void>*)_encode_pointer(intPtr.ToPointer());
+			IntPtr list = Marshal.AllocHGlobal(128);
+			__onexitbegin_app_domain = (delegate*<void>*)_encode_pointer(list.ToPointer());
 			__onexitend_app_domain = __onexitbegin_app_domain;
 			__exit_list_size_app_domain = 32u;
 		}
